@@ -6,7 +6,7 @@ using System.Diagnostics;
 using System.IO;
 
 using OpenNETCF.Desktop.Communication;
-using RalvoNo.AboutForm;
+using AboutForm;
 
 namespace RalvoNo
 {
