@@ -164,7 +164,9 @@ namespace RalvoNo
 				AddRegistryNode(device, CERegistry.LocalMachine);
 				AddRegistryNode(device, CERegistry.Users);
 			}
-			device.Expand();
+			// Expanded on the tree's thread: under Mono, scrolling the tree from this thread can
+			// deadlock with its painting.
+			Invoke(new MethodInvoker(device.Expand));
 
 			// Now expand these nodes level by level
 			TreeTraversalAction expandNode = new TreeTraversalAction(ExpandRegistryNode);
