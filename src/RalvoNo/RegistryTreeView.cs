@@ -107,7 +107,11 @@ namespace RalvoNo
 				ar.AsyncWaitHandle.WaitOne();
 			}
 			else
+			{
+				// Mono's TreeView keeps a removed node selected, so the selection is cleared first.
+				SelectedNode = null;
 				nodes.Clear();
+			}
 		}
 
 		private void AddTreeNode(TreeNodeCollection nodes, TreeNode child)

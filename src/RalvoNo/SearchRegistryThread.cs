@@ -60,7 +60,9 @@ namespace RalvoNo
 			}
 			else
 			{
-				registry.SelectedNode  = foundNode ;
+				// The selection is made on the tree's thread: under Mono, scrolling the tree from
+				// this thread can deadlock with its painting.
+				registry.Invoke(new MethodInvoker(delegate { registry.SelectedNode = foundNode; }));
 				gui.UpdateStatusBarText("Found " + find.What);
 			}
 
@@ -79,7 +81,7 @@ namespace RalvoNo
 
 			if (find.InValues || find.InData)
 			{
-				CERegistryKey key = (CERegistryKey) node.Tag ;
+				CERegistryKey key = node.Tag == null ? null : ((RegistryTreeView.NodeTag) node.Tag).Key ;
 
 				if (key != null)
 				{
@@ -159,7 +161,7 @@ namespace RalvoNo
 			TreeNode foundNode = null;
 			
 			TreeNode lastNode = node ;
-				node = node.NextNode;
+				node = node == null ? null : node.NextNode;
 				if (node != null)
 					Console.WriteLine("FindInSiblingsAndAncesters: nextNode=" + node.FullPath);
 
