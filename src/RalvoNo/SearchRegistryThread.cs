@@ -132,7 +132,10 @@ namespace RalvoNo
 			if (node == null)
 				return null;
 
-			searchingDialog.SearchingIn = node.FullPath ;
+			// Shown on the window's thread: under Mono, changing the label from this thread can
+			// break its painting and end the program.
+			string path = node.FullPath ;
+			gui.BeginInvoke(new MethodInvoker(delegate { searchingDialog.SearchingIn = path; }));
 			// Waits until any holder of this node's lock releases it before its children are read.
 			lock (node) { }
 
