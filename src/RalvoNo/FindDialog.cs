@@ -295,9 +295,18 @@ namespace RalvoNo
 		{
 			// The criteria are stored before DialogResult is set, so the caller can read them once
 			// ShowDialog returns OK.
-			findCriterion = new FindCriteria(findWhatTextBox.Text,
-				keysCheckBox.Checked, valuesCheckBox.Checked,
-				dataCheckBox.Checked, How());
+			try
+			{
+				findCriterion = new FindCriteria(findWhatTextBox.Text,
+					keysCheckBox.Checked, valuesCheckBox.Checked,
+					dataCheckBox.Checked, How());
+			}
+			catch (ArgumentException ex)
+			{
+				// An invalid regular expression is shown, and the dialog stays open to mend it.
+				MessageBox.Show(this, ex.Message);
+				return;
+			}
 				// Setting DialogResult closes the modal dialog.
 				DialogResult = DialogResult.OK;
 		}

@@ -1,3 +1,4 @@
+using System;
 using System.Linq;
 using System.Threading;
 using System.Windows.Forms;
@@ -55,6 +56,37 @@ namespace RalvoNo.Tests
 				driver.Menu("Edit", "Find Next").PerformClick();
 				driver.WaitForSearch();
 				Assert.Equal(@"TestDevice\HKEY_USERS\Default\Owner", driver.Tree.SelectedNode.FullPath);
+			});
+		}
+
+		[Fact]
+		public void AnInvalidRegularExpressionIsShownAndTheDialogStaysOpen()
+		{
+			FormDriver.Run(null, driver =>
+			{
+				bool shown = false, open = false;
+				FormDriver.Answer<FindDialog>(dialog =>
+				{
+					FormDriver.Fill(dialog, "(", "keys", "regExp");
+					EventHandler close = null;
+					close = delegate
+					{
+						Form message = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().DeclaringType == typeof(MessageBox));
+						if (message == null)
+							return;
+						Application.Idle -= close;
+						shown = true;
+						message.Close();
+					};
+					Application.Idle += close;
+					FormDriver.Named<Button>(dialog, "findNextButton").PerformClick();
+					open = dialog.Visible;
+					FormDriver.Named<Button>(dialog, "cancelButton").PerformClick();
+				});
+				driver.Menu("Edit", "Find").PerformClick();
+
+				Assert.True(shown);
+				Assert.True(open);
 			});
 		}
 
