@@ -138,7 +138,24 @@ namespace RalvoNo
 			this.gui = gui;
 
 			PopulateRegistryDelegate dlg = new PopulateRegistryDelegate(PopulateRegistryWork);
-			dlg.BeginInvoke(null, null);
+			dlg.BeginInvoke(new AsyncCallback(EndBackgroundWork), new AsyncCallback(dlg.EndInvoke));
+		}
+
+		/// <summary>
+		/// Ends a load or an expansion through its EndInvoke, given as the state, and logs what it
+		/// threw, such as a device that is no longer reachable.
+		/// </summary>
+		private void EndBackgroundWork(IAsyncResult ar)
+		{
+			try
+			{
+				((AsyncCallback)ar.AsyncState)(ar);
+			}
+			catch (Exception ex)
+			{
+				Trace.WriteLine("Exception occurred while loading the registry:");
+				Trace.WriteLine(ex.ToString());
+			}
 		}
 
 		// Don't call this method directly!  Use the BeginInvoke method
@@ -152,10 +169,13 @@ namespace RalvoNo
 
 			// clear any previous registry tab
 			ClearRegistryNodes(this.Nodes);
+			estimatedMaximumKeys = 0;
+			expandedKeys = 0;
 
 			// Grab the device name from the registry
 			CERegistryKey k = CERegistry.LocalMachine.OpenSubKey(@"\Ident");
 			TreeNode device = new TreeNode(k.GetValue("Name").ToString());
+			k.Close();
 
 			AddTreeNode(this.Nodes, device);
 			// ExpandRegistryNode locks the same node, so user expansion and background loading do
@@ -205,11 +225,11 @@ namespace RalvoNo
 				// The maximum grows as subkey counts are discovered, so the bar can move back
 				// during loading. Example: a key with 5 subkeys raises the maximum by 5, then the
 				// value rises by 1 for the key itself.
-				estimatedMaximumKeys += key.SubKeyCount;
+				Interlocked.Add(ref estimatedMaximumKeys, key.SubKeyCount);
 				gui.UpdateProgressBar(0, estimatedMaximumKeys, expandedKeys);
 			}
 
-			gui.UpdateProgressBar(0, estimatedMaximumKeys, ++expandedKeys);
+			gui.UpdateProgressBar(0, estimatedMaximumKeys, Interlocked.Increment(ref expandedKeys));
 		}
 
 		/// <summary>
@@ -221,7 +241,8 @@ namespace RalvoNo
 			string[] array = key.Name.Split(backSlash);
 			string keyName = array[array.Length-1];
 
-			node.Text = keyName;
+			// Renamed on the tree's thread, as AddTreeNode adds nodes there.
+			Invoke(new MethodInvoker(delegate { node.Text = keyName; }));
 			node.Tag = new NodeTag(key);
 
 			if (key.SubKeyCount > 0)
@@ -230,17 +251,17 @@ namespace RalvoNo
 				dummy.Tag = new NodeTag(key, false, true);
 				AddTreeNode(node.Nodes, dummy);
 
-				estimatedMaximumKeys += key.SubKeyCount;
+				Interlocked.Add(ref estimatedMaximumKeys, key.SubKeyCount);
 				gui.UpdateProgressBar(0, estimatedMaximumKeys, expandedKeys);
 			}
 		
-			gui.UpdateProgressBar(0, estimatedMaximumKeys, ++expandedKeys);
+			gui.UpdateProgressBar(0, estimatedMaximumKeys, Interlocked.Increment(ref expandedKeys));
 		}
 
 		public IAsyncResult ExpandNode(TreeNode node)
 		{
 			ExpandRegistryNodeDelegate dlg = new ExpandRegistryNodeDelegate(ExpandRegistryNode);
-			return dlg.BeginInvoke(node, null, null);
+			return dlg.BeginInvoke(node, new AsyncCallback(EndBackgroundWork), new AsyncCallback(dlg.EndInvoke));
 		}
 
 		private void ExpandRegistryNode(TreeNode node)
@@ -254,11 +275,12 @@ namespace RalvoNo
 			if (key == null)
 				return;
 
-			if (nodeTag.Expanded)
-				return;
-
 			lock(node)
 			{
+				// Checked under the lock, so a second expansion waiting here adds nothing again.
+				if (nodeTag.Expanded)
+					return;
+
 				foreach (string str in key.GetSubKeyNames())
 				{
 					// we replace the dummy nodes, the rest we add

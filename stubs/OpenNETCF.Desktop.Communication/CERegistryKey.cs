@@ -64,6 +64,13 @@ namespace OpenNETCF.Desktop.Communication
 			return key;
 		}
 
+		/// <summary>
+		/// The device file is read whole, so a key holds nothing open to release.
+		/// </summary>
+		public void Close()
+		{
+		}
+
 		internal CERegistryKey CreateSubKey(string part)
 		{
 			CERegistryKey key;

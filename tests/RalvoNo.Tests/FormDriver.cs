@@ -96,6 +96,26 @@ namespace RalvoNo.Tests
 			});
 		}
 
+		/// <summary>
+		/// Starts the device and locks its HKEY_USERS node as the device node expands, so the
+		/// background load adds the keys under the other roots and then waits on that lock before
+		/// it loads any key below them. The caller releases the node with Monitor.Exit.
+		/// </summary>
+		public static TreeNode LockUsersBeforeTheLoad(FormDriver driver)
+		{
+			TreeNode users = null;
+			driver.Tree.AfterExpand += (sender, e) =>
+			{
+				if (users == null && e.Node.Parent == null)
+				{
+					users = e.Node.Nodes[3];
+					Monitor.Enter(users);
+				}
+			};
+			driver.WaitFor(() => users != null);
+			return users;
+		}
+
 		public RegistryTreeView Tree
 		{
 			get { return Named<RegistryTreeView>(Form, "registry"); }

@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Threading;
 using System.Windows.Forms;
 using Xunit;
 
@@ -39,6 +40,17 @@ namespace RalvoNo.Tests
 		}
 
 		[Fact]
+		public void ALoadThatFailsIsLogged()
+		{
+			FormDriver.Run("[HKEY_LOCAL_MACHINE\\Comm]\n", driver =>
+			{
+				string log = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "TelteRio", "RalvoNoLog.txt");
+				driver.WaitFor(() => File.ReadAllText(log).Contains("Exception occurred while loading the registry:\nSystem.NullReferenceException"));
+				Assert.Empty(driver.Tree.Nodes);
+			});
+		}
+
+		[Fact]
 		public void DisconnectingWaitsAgainAndReadsNothing()
 		{
 			FormDriver.Loaded(driver =>
@@ -69,13 +81,18 @@ namespace RalvoNo.Tests
 		[Fact]
 		public void ExpandingAKeyLoadsItsSubkeys()
 		{
-			FormDriver.Loaded(driver =>
+			FormDriver.Run(FormDriver.Device, driver =>
 			{
-				TreeNode comm = driver.Node(@"TestDevice\HKEY_LOCAL_MACHINE\Comm");
-				comm.Expand();
+				TreeNode users = FormDriver.LockUsersBeforeTheLoad(driver);
+				users.Expand();
+				Assert.Equal("Expanding HKEY_USERS", driver.Status);
+				// The background load reaches HKEY_USERS meanwhile, and waits on its lock too.
+				DateTime later = DateTime.Now.AddMilliseconds(500);
+				driver.WaitFor(() => DateTime.Now > later);
+				Monitor.Exit(users);
 
-				Assert.Equal("Expanding Comm", driver.Status);
-				Assert.Equal("Tcpip", comm.Nodes.Cast<TreeNode>().Single().Text);
+				driver.WaitFor(() => driver.Status == FormDriver.Finished);
+				Assert.Equal("Default", users.Nodes.Cast<TreeNode>().Single().Text);
 			});
 		}
 
