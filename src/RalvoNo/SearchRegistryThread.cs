@@ -50,6 +50,10 @@ namespace RalvoNo
 
 			// The start node itself is never tested; its subtree is searched first, then
 			// everything after it.
+			// The start node and each later sibling are loaded before their children are read, as
+			// FindInChildren does for each child.
+			if (startNode != null)
+				registry.ExpandNode(startNode).AsyncWaitHandle.WaitOne();
 			TreeNode foundNode = FindInChildren(startNode);
 			if (foundNode == null)
 				foundNode = FindInSiblingsAndAncesters(startNode);
@@ -66,7 +70,8 @@ namespace RalvoNo
 				gui.UpdateStatusBarText("Found " + find.What);
 			}
 
-			searchingDialog.Close();
+			// Closed on the window's thread, which made the dialog.
+			gui.BeginInvoke(new MethodInvoker(searchingDialog.Close));
 
 			TimeSpan took = DateTime.Now - t1;
 			Console.WriteLine("SearchRegistryWork completed in " + took.ToString());			
@@ -174,6 +179,7 @@ namespace RalvoNo
 					return node;
 
 
+				registry.ExpandNode(node).AsyncWaitHandle.WaitOne();
 				foundNode = FindInChildren(node);
 				if (foundNode != null) 
 					return foundNode;

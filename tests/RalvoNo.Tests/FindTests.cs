@@ -60,6 +60,21 @@ namespace RalvoNo.Tests
 		}
 
 		[Fact]
+		public void FindsUnderALaterSiblingThatHasNotLoadedYet()
+		{
+			FormDriver.Run(FormDriver.Device, driver =>
+			{
+				TreeNode users = FormDriver.LockUsersBeforeTheLoad(driver);
+				driver.WaitFor(() => driver.Node(@"TestDevice\HKEY_LOCAL_MACHINE\Comm") != null);
+				driver.Tree.SelectedNode = driver.Node(@"TestDevice\HKEY_LOCAL_MACHINE\Ident");
+				driver.Find("Tcpip", "keys", "whole");
+				Monitor.Exit(users);
+
+				Assert.Equal(Tcpip, driver.Tree.SelectedNode.FullPath);
+			});
+		}
+
+		[Fact]
 		public void AnInvalidRegularExpressionIsShownAndTheDialogStaysOpen()
 		{
 			FormDriver.Run(null, driver =>
