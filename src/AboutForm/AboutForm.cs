@@ -69,6 +69,10 @@ namespace AboutForm
 				{
 					components.Dispose();
 				}
+				if (diagProcess != null)
+				{
+					diagProcess.Dispose();
+				}
 			}
 			base.Dispose( disposing );
 		}
@@ -203,6 +207,7 @@ namespace AboutForm
 			// The constructor is private, so this is the only way to get the form.
 			AboutForm theDialog = new AboutForm();
 			theDialog.ShowDialog( Owner );
+			theDialog.Dispose();
 		}
 
 		private void richTextBox1_LinkClicked(object sender, System.Windows.Forms.LinkClickedEventArgs e)
@@ -210,6 +215,10 @@ namespace AboutForm
 			this.Cursor = Cursors.WaitCursor;
 			// The clicked link text is passed as the browser's argument. The cursor resets as soon
 			// as Start returns, not when the page loads.
+			if (diagProcess != null)
+			{
+				diagProcess.Dispose();
+			}
 			diagProcess = Process.Start("IExplore.exe", e.LinkText);
 			this.Cursor = Cursors.Default;
 		}
