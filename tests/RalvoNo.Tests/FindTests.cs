@@ -69,6 +69,7 @@ namespace RalvoNo.Tests
 				driver.Tree.SelectedNode = driver.Node(@"TestDevice\HKEY_LOCAL_MACHINE\Ident");
 				driver.Find("Tcpip", "keys", "whole");
 				Monitor.Exit(users);
+				driver.WaitFor(() => driver.Status == FormDriver.Finished);
 
 				Assert.Equal(Tcpip, driver.Tree.SelectedNode.FullPath);
 			});
