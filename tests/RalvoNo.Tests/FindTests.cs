@@ -87,7 +87,7 @@ namespace RalvoNo.Tests
 					EventHandler close = null;
 					close = delegate
 					{
-						Form message = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().DeclaringType == typeof(MessageBox));
+						Form message = FormDriver.OpenMessageBox();
 						if (message == null)
 							return;
 						Application.Idle -= close;

@@ -31,6 +31,7 @@ namespace RalvoNo.Tests
 ";
 		public const string Waiting = "Waiting for you to connect your device...";
 		public const string Finished = "Finished background loading of registry";
+		public static readonly string Log = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "TelteRio", "RalvoNoLog.txt");
 
 		private static BlockingCollection<Action> work = new BlockingCollection<Action>();
 
@@ -223,11 +224,19 @@ namespace RalvoNo.Tests
 		{
 			WaitFor(() =>
 			{
-				Form message = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().DeclaringType == typeof(MessageBox));
+				Form message = OpenMessageBox();
 				if (message != null)
 					message.Invoke(new MethodInvoker(message.Close));
 				return !Application.OpenForms.OfType<SearchingDialog>().Any();
 			});
+		}
+
+		/// <summary>
+		/// The message box that is open, or null.
+		/// </summary>
+		public static Form OpenMessageBox()
+		{
+			return Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().DeclaringType == typeof(MessageBox));
 		}
 
 		/// <summary>

@@ -17,8 +17,7 @@ namespace RalvoNo.Tests
 			{
 				Assert.Equal("RalvoNo", driver.Form.Text);
 				Assert.Equal(FormDriver.Waiting, driver.Status);
-				string log = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "TelteRio", "RalvoNoLog.txt");
-				Assert.StartsWith("RalvoNo 1.0", File.ReadAllText(log));
+				Assert.StartsWith("RalvoNo 1.0", File.ReadAllText(FormDriver.Log));
 			});
 		}
 
@@ -44,8 +43,7 @@ namespace RalvoNo.Tests
 		{
 			FormDriver.Run("[HKEY_LOCAL_MACHINE\\Comm]\n", driver =>
 			{
-				string log = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "TelteRio", "RalvoNoLog.txt");
-				driver.WaitFor(() => File.ReadAllText(log).Contains("Exception occurred while loading the registry:\nSystem.NullReferenceException"));
+				driver.WaitFor(() => File.ReadAllText(FormDriver.Log).Contains("Exception occurred while loading the registry:\nSystem.NullReferenceException"));
 				Assert.Empty(driver.Tree.Nodes);
 			});
 		}
