@@ -76,7 +76,7 @@ namespace RalvoNo
 
 		}
 
-		#region X Generated Code
+		#region Windows Form Designer generated code
 
 		/// <summary>
 		/// Required designer variable.
