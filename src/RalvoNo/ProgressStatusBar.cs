@@ -18,7 +18,7 @@ namespace RalvoNo
 			DrawItem += new StatusBarDrawItemEventHandler(Reposition);
 		}
 
-		public int setProgressBarPanel
+		public int ProgressBarPanel
 		{
 			get {return _progressBarPanel;}
 			set

@@ -241,7 +241,7 @@ namespace RalvoNo
             this.statusBar.Panels.AddRange(new System.Windows.Forms.StatusBarPanel[] {
             this.statusBarTextPanel,
             this.statusBarProgressPanel});
-            this.statusBar.setProgressBarPanel = 1;
+            this.statusBar.ProgressBarPanel = 1;
             this.statusBar.ShowPanels = true;
             this.statusBar.Size = new System.Drawing.Size(600, 22);
             this.statusBar.TabIndex = 1;
