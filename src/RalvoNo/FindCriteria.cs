@@ -70,7 +70,7 @@ namespace RalvoNo
 				regexp = null;
 		}
 
-		private static char[] trimImageChars = {',', ' '};
+		private static char[] trailingSeparators = {',', ' '};
 
 		public override string ToString()
 		{
@@ -81,7 +81,7 @@ namespace RalvoNo
 
 			// Example: "foo" with keys and data checked gives "Searching for foo in keys, data by
 			// WholeWord". With none checked it gives "Searching for foo in by WholeWord".
-			whatTheSearchIs = whatTheSearchIs.TrimEnd(trimImageChars);
+			whatTheSearchIs = whatTheSearchIs.TrimEnd(trailingSeparators);
 			whatTheSearchIs += " by " + how.ToString();
 			return whatTheSearchIs;
 		}
