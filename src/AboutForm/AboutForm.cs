@@ -21,7 +21,7 @@ namespace AboutForm
 		private static string title;
 		private static string copyright;
 		private static string url;
-		Process diagProcess;
+		Process browserProcess;
 
 		public static string ShortVersion
 		{
@@ -55,7 +55,7 @@ namespace AboutForm
 			//
 			InitializeComponent();
 
-			diagProcess = new Process();
+			browserProcess = new Process();
 		}
 
 		/// <summary>
@@ -69,9 +69,9 @@ namespace AboutForm
 				{
 					components.Dispose();
 				}
-				if (diagProcess != null)
+				if (browserProcess != null)
 				{
-					diagProcess.Dispose();
+					browserProcess.Dispose();
 				}
 			}
 			base.Dispose( disposing );
@@ -215,11 +215,11 @@ namespace AboutForm
 			this.Cursor = Cursors.WaitCursor;
 			// The clicked link text is passed as the browser's argument. The cursor resets as soon
 			// as Start returns, not when the page loads.
-			if (diagProcess != null)
+			if (browserProcess != null)
 			{
-				diagProcess.Dispose();
+				browserProcess.Dispose();
 			}
-			diagProcess = Process.Start("IExplore.exe", e.LinkText);
+			browserProcess = Process.Start("IExplore.exe", e.LinkText);
 			this.Cursor = Cursors.Default;
 		}
 	}
