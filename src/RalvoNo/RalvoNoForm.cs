@@ -437,29 +437,29 @@ namespace RalvoNo
 			this.Cursor = Cursors.WaitCursor;
 			listView.Items.Clear();
 
-			string[] keyNames = key.GetValueNames();
-			foreach(string k in keyNames)
+			string[] valueNames = key.GetValueNames();
+			foreach(string name in valueNames)
 			{
 				// The trimmed name is used both for display and for the GetValue lookup, so any
 				// trailing NULs returned with the names are removed first.
-				string keyName = k.TrimEnd(nullTerminator);
+				string valueName = name.TrimEnd(nullTerminator);
 				try
 				{
-					ListViewItem item = new ListViewItem(keyName);
+					ListViewItem item = new ListViewItem(valueName);
 
-					object keyValue = key.GetValue(keyName);
+					object value = key.GetValue(valueName);
 					// A null value leaves the Type and Data columns empty.
-					if(keyValue != null)
+					if(value != null)
 					{
-						item.SubItems.Add(keyValue.GetType().ToString());
-						item.SubItems.Add(keyValue.ToString());
+						item.SubItems.Add(value.GetType().ToString());
+						item.SubItems.Add(value.ToString());
 					}
 
 					listView.Items.Add(item);
 				}
 				catch(System.Exception ex)
 				{
-                    Trace.WriteLine("Exception occurred while getting key \"" + keyName + "\":");
+                    Trace.WriteLine("Exception occurred while getting key \"" + valueName + "\":");
                     Trace.WriteLine(ex.ToString());
                 }
 			}
