@@ -531,7 +531,7 @@ namespace RalvoNo
         {
             this.Cursor = Cursors.WaitCursor;
             // The path is quoted because it may contain spaces.
-            Process process = Process.Start("notepad.exe", "\"" + RalvoNoLogFile + "\"");
+            Process.Start("notepad.exe", "\"" + RalvoNoLogFile + "\"");
             this.Cursor = Cursors.Default;
         }
 	}
