@@ -241,7 +241,7 @@ namespace RalvoNo
 
 		/// <summary>
 		/// The button is enabled only with non-empty text and at least one area checked. The
-		/// regular expression is not validated here, so a bad pattern throws in
+		/// regular expression is not validated here; a bad pattern is reported by
 		/// findNextButton_Click.
 		/// </summary>
 		private void SetFindNextButtonEnabledState()
