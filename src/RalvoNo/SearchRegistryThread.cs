@@ -50,10 +50,6 @@ namespace RalvoNo
 
 			// The start node itself is never tested; its subtree is searched first, then
 			// everything after it.
-			// The start node and each later sibling are loaded before their children are read, as
-			// FindInChildren does for each child.
-			if (startNode != null)
-				registry.ExpandNode(startNode).AsyncWaitHandle.WaitOne();
 			TreeNode foundNode = FindInChildren(startNode);
 			if (foundNode == null)
 				foundNode = FindInSiblingsAndAncesters(startNode);
@@ -141,6 +137,8 @@ namespace RalvoNo
 			// break its painting and end the program.
 			string path = node.FullPath ;
 			gui.BeginInvoke(new MethodInvoker(delegate { searchingDialog.SearchingIn = path; }));
+			// Children load asynchronously; waiting makes sure they are there to be read.
+			registry.ExpandNode(node).AsyncWaitHandle.WaitOne();
 			// Waits until any holder of this node's lock releases it before its children are read.
 			lock (node) { }
 
@@ -148,10 +146,6 @@ namespace RalvoNo
 			{	
 				if (Matches(childNode))
 					return childNode;
-
-				// Children load asynchronously; waiting makes sure the recursion sees them.
-				IAsyncResult result = registry.ExpandNode(childNode);
-				result.AsyncWaitHandle.WaitOne();
 
 				TreeNode found = FindInChildren(childNode);
 				if (found != null)
@@ -179,7 +173,6 @@ namespace RalvoNo
 					return node;
 
 
-				registry.ExpandNode(node).AsyncWaitHandle.WaitOne();
 				foundNode = FindInChildren(node);
 				if (foundNode != null) 
 					return foundNode;
